@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Start and Update are empty, so this component adds no behaviour of its own.
+/// </summary>
+public class BeeCollider : MonoBehaviour
+{
+    void Start()
+    {
+		
+    }
+
+    void Update()
+    {
+		
+    }
+}

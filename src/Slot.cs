@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no logic of its own; attaching it is its only effect.
+/// </summary>
+public class Slot : MonoBehaviour {
+    // Start is called before the first frame update
+    void Start() {
+        
+    }
+
+    // Update is called once per frame
+    void Update() {
+        
+    }
+}
