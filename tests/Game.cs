@@ -14,13 +14,13 @@ static class Game
         Input.SetMouseButton(0, false);
         Input.SetMouseButton(1, false);
         Input.SetKey(KeyCode.LeftControl, false);
-        Run(() => Program.Open(scene));
+        Output(() => Program.Open(scene));
     }
 
     /// <summary>Runs the commands and returns what they printed.</summary>
-    public static string Run(params string[] commands) => Run(() => Array.ForEach(commands, Program.Command));
+    public static string Run(params string[] commands) => Output(() => Array.ForEach(commands, Program.Command));
 
-    static string Run(Action action)
+    public static string Output(Action action)
     {
         TextWriter console = Console.Out;
         var output = new StringWriter();
@@ -34,6 +34,12 @@ static class Game
             Console.SetOut(console);
         }
         return output.ToString();
+    }
+
+    public static void At(float x, float y, Vector3 position)
+    {
+        Assert.Equal(x, position.x, 3);
+        Assert.Equal(y, position.y, 3);
     }
 
     /// <summary>Drags from one world point to another with the left button.</summary>
