@@ -119,9 +119,9 @@ public static class Program
             Console.WriteLine("bee at " + eval.Bee.position);
             PrintCurve(eval.GetComponent<LineRenderer>());
         }
-        GameObject drag = GameObject.Find("LineRenderer");
+        LineRenderer drag = GameObject.Find("LineRenderer")?.GetComponent<LineRenderer>();
         if (drag)
-            Console.WriteLine("drag line from " + drag.GetComponent<LineRenderer>().GetPosition(0) + " to " + drag.GetComponent<LineRenderer>().GetPosition(1));
+            Console.WriteLine("drag line from " + drag.GetPosition(0) + " to " + drag.GetPosition(1));
         foreach (string marker in new[] { "Hover", "Slot" })
         {
             GameObject shown = GameObject.Find(marker);
