@@ -15,8 +15,9 @@ public class CurvePreviz : MonoBehaviour
 	ExpressionParser Parser = new ExpressionParser ();
 
 	void Start () {
-		// Deactivates itself once Start runs, so Update stops drawing after that.
-		gameObject.SetActive(false);
+		// Deactivates itself once Start runs in play mode, so the curve is drawn only while editing.
+		if (Application.isPlaying)
+			gameObject.SetActive(false);
 	}
 
 	void Update ()

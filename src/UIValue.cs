@@ -85,9 +85,10 @@ public class UIValue : MonoBehaviour
 
 	public void UpdateEquationType()
 	{
-		// Reset first so a changed Title clears the old kind; IsOperation and OperationPriority
-		// are not reset here.
+		// Reset first so a changed Title clears the old kind.
 		Element = EquationElement.Undefined;
+		IsOperation = false;
+		OperationPriority = 0;
 
 		// Parameters
 		if (Title == "Time")	{	Element = EquationElement.T;	}

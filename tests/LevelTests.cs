@@ -142,6 +142,10 @@ public class LevelTests
         Assert.Equal("(2*t)", Expression("()", "2", "Time"));
         Assert.Equal("(0-1/1)", Expression("()", "-", "/"));
         Assert.Equal("sqrt(PI)", Expression("Sqrt", "PI"));
+        UIValue retitled = Block<UIValue>(root, "*");
+        retitled.Title = "2";
+        retitled.UpdateEquationType();
+        Assert.Equal("(2*t)", Block<UIFunction>(root, "()", retitled, Block<UIValue>(root, "Time")).MakeExpression());
         Object.Destroy(root);
     }
 

@@ -76,6 +76,9 @@ namespace UnityEngine
         /// <summary>Stand-in only: set by Quit, so the host ends its run.</summary>
         public static bool HasQuit { get; private set; }
 
+        /// <summary>The host always runs the game, never the editor.</summary>
+        public static bool isPlaying => true;
+
         public static void Quit()
         {
             HasQuit = true;
