@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection.Emit;
-using UnityEngine;
-using UnityEngine.Serialization;
 
 namespace TELVOZO.ExpressionParser
 {
