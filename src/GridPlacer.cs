@@ -13,14 +13,14 @@ public class GridPlacer : MonoBehaviour
             var child = transform.GetChild(i);
             // Inactive children are skipped and leave no gap in the grid.
             if (child && child.gameObject.activeInHierarchy) {
-                int row = parsed % CollumnNumber;
-                int collumn = Mathf.FloorToInt(parsed / CollumnNumber);
+                int column = parsed % CollumnNumber;
+                int row = Mathf.FloorToInt(parsed / CollumnNumber);
                 // With two columns, active child index 4 sits at x 0, two Offset.y steps down.
                 // CollumnNumber must be nonzero.
-                child.position = transform.position + Vector3.right * row * Offset.x - Vector3.up * collumn * Offset.y;
+                child.position = transform.position + Vector3.right * column * Offset.x - Vector3.up * row * Offset.y;
                 parsed++;
                 // Only ever grows, and ends as the count of rows used.
-                MaxRow = Mathf.Max(MaxRow, collumn + 1);
+                MaxRow = Mathf.Max(MaxRow, row + 1);
             }
         }
     }
