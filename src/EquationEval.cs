@@ -273,11 +273,11 @@ public class EquationEval : MonoBehaviour
             Vector2 v_prev = new Vector2(p_prev.x, p_prev.y);
             Vector2 v_curr = new Vector2(p_curr.x, p_curr.y);
 
-            float testLaw = (v_prev - v_curr).magnitude;
+            float jumpLength = (v_prev - v_curr).magnitude;
 
             // A jump of 10 or more units between frames skips the obstacle test, so a sudden break
             // in the curve moves the bee without a collision check.
-            if (testLaw < 10)
+            if (jumpLength < 10)
             {
                 RaycastHit2D rh = Physics2D.Linecast(v_prev, v_curr, CollisionLayer.value);
                 if (rh)
