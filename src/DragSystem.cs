@@ -52,7 +52,7 @@ public class DragSystem : MonoBehaviour
 		// 1080x1080 window gives 10 * (1 / 0.5625) ≈ 17.8, so more height is shown. Max(1, width)
 		// avoids dividing by zero.
 		float height = 0.5625f;
-        float screenHeight = ((float)Screen.height) / Mathf.Max(1f, (float)Screen.width);
+        float screenHeight = Screen.height / Mathf.Max(1f, Screen.width);
         Cam.orthographicSize = 10f * Mathf.Max(1f , screenHeight / height);
 
         Vector3 screenpos = Input.mousePosition;
