@@ -27,7 +27,7 @@ namespace TELVOZO.ExpressionParser
         public override string ToString()
         {
             // Formatting follows the current culture.
-            return string.Empty + m_Value + string.Empty;
+            return m_Value.ToString();
         }
     }
     /// <summary>
